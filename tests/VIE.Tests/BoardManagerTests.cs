@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace VIE.Tests
@@ -64,6 +65,54 @@ namespace VIE.Tests
             }
             Assert.NotSame(boards[0].BoardType, boards[1].BoardType);
             Assert.Empty(BoardManager.Instance.GetAvailableBoards(null));
+        }
+
+        [Fact]
+        public void GetAvailableBoards_ScansEveryTypeOfTheShippedList()
+        {
+            File.WriteAllText("vtio-cards.txt",
+                "card 2 1 0xE000 5 1 2\ncard 2 2 0xE100 7 1 3\ncard 1 5 0xC000 10 0 1\n");
+
+            var boards = BoardManager.Instance.GetAvailableBoards();
+
+            Assert.Equal(new[] { (0xE000, 5, 1, 2), (0xE100, 7, 1, 3), (0xC000, 10, 0, 1) },
+                boards.ConvertAll(b => (b.BaseAddress, (int)b.IRQ, (int)b.Bus, (int)b.SlotNumber)));
+            Assert.Equal(new[] { ("PCIIO16", CardType.Type2, 0xC0, 4, 2, true, true, 16, 16),
+                                 ("PCIIO16", CardType.Type2, 0xC0, 4, 2, true, true, 16, 16),
+                                 ("PCI32In", CardType.Type1, 0, 1, 3, true, false, 24, 0) },
+                boards.ConvertAll(b => b.BoardType).ConvertAll(t => (t.Name, t.Type, t.ChannelAddressOffset,
+                    t.ChannelOffsetIncrement, t.TotalChannels, t.Readable, t.Writable, t.ReadableBits, t.WritableBits)));
+        }
+
+        [Fact]
+        public void GetAvailableBoards_ReadsHexIdsPinLabelsAndModuleFlags()
+        {
+            string home = Directory.GetCurrentDirectory();
+            string dir = Directory.CreateDirectory(Path.Combine(home, "own-list")).FullName;
+            File.WriteAllText(Path.Combine(dir, "boardslist.xml"),
+                "<board-list><board><name>Relay</name><ID>1A</ID><ID>7</ID><card-type>Type2</card-type>" +
+                "<readable>true</readable><writable>true</writable><channel-address-offset>10</channel-address-offset>" +
+                "<channel-address-increment>2</channel-address-increment><num-channels>1</num-channels>" +
+                "<writable-bits><total>3</total><bit index=\"1\" name=\"Lamp\"/></writable-bits>" +
+                "<readable-bits><total>2</total><bit index=\"0\" name=\"Door\"/></readable-bits>" +
+                "<external-module-in>true</external-module-in><external-module-out>true</external-module-out>" +
+                "<inverted-input>true</inverted-input></board></board-list>");
+            File.WriteAllText(Path.Combine(dir, "vtio-cards.txt"), "card 2 0x1A 0xD000 3 0 4\n");
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                BoardType bt = BoardManager.Instance.GetAvailableBoards().Single().BoardType;
+
+                Assert.Equal(new short[] { 0x1A, 7 }, bt.ID);
+                Assert.Equal((0x10, 2), (bt.ChannelAddressOffset, bt.ChannelOffsetIncrement));
+                Assert.Equal(new[] { "0", "Lamp", "2" }, bt.WritableBitsName);
+                Assert.Equal(new[] { "Door", "1" }, bt.ReadableBitsName);
+                Assert.True(bt.ExternalInput && bt.ExternalOutput && bt.InvertedInput);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(home);
+            }
         }
 
         [Fact]
