@@ -65,7 +65,7 @@ unsigned short vtio_driver_close(void)
 }
 
 unsigned short vtio_find_total_card(unsigned short *wDevice, unsigned int dwType,
-                                           unsigned int dwVTDeviceID)
+                                    unsigned int dwVTDeviceID)
 {
     int i;
     load_cards();
@@ -80,8 +80,8 @@ unsigned short vtio_find_total_card(unsigned short *wDevice, unsigned int dwType
 }
 
 unsigned short vtio_get_device_address(unsigned short wDeviceNo, unsigned int *dwBaseAddr,
-                                              unsigned short *wIrqNo, unsigned short *wBus,
-                                              unsigned short *wSlot)
+                                       unsigned short *wIrqNo, unsigned short *wBus,
+                                       unsigned short *wSlot)
 {
     if (wDeviceNo >= numFound)
         return 0xFFFF;

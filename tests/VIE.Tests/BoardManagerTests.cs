@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -18,6 +19,11 @@ namespace VIE.Tests
                 Name = "Test" + id, ID = new short[] { id }, Type = CardType.Type1,
                 ChannelAddressOffset = offset, ChannelOffsetIncrement = increment, TotalChannels = channels
             };
+        }
+
+        private static List<(int, int, int, int)> Locations(List<Board> boards)
+        {
+            return boards.ConvertAll(b => (b.BaseAddress, (int)b.IRQ, (int)b.Bus, (int)b.SlotNumber));
         }
 
         [Fact]
@@ -52,7 +58,7 @@ namespace VIE.Tests
             var boards = BoardManager.Instance.GetAvailableBoards(bt);
 
             Assert.Equal(new[] { (0xE000, 5, 1, 2), (0xE100, 7, 1, 3), (0xC000, 10, 0, 1) },
-                boards.ConvertAll(b => (b.BaseAddress, (int)b.IRQ, (int)b.Bus, (int)b.SlotNumber)));
+                Locations(boards));
             foreach (Board b in boards)
             {
                 Assert.NotSame(bt, b.BoardType);
@@ -76,7 +82,7 @@ namespace VIE.Tests
             var boards = BoardManager.Instance.GetAvailableBoards();
 
             Assert.Equal(new[] { (0xE000, 5, 1, 2), (0xE100, 7, 1, 3), (0xC000, 10, 0, 1) },
-                boards.ConvertAll(b => (b.BaseAddress, (int)b.IRQ, (int)b.Bus, (int)b.SlotNumber)));
+                Locations(boards));
             Assert.Equal(new[] { ("PCIIO16", CardType.Type2, 0xC0, 4, 2, true, true, 16, 16),
                                  ("PCIIO16", CardType.Type2, 0xC0, 4, 2, true, true, 16, 16),
                                  ("PCI32In", CardType.Type1, 0, 1, 3, true, false, 24, 0) },
