@@ -100,7 +100,8 @@ namespace VIE
         for(int xmlNodeListIndex = 0; xmlNodeListIndex < cardIdNodeList.Count; 
           xmlNodeListIndex++)
         {                                    
-          // IDs are hex text, so "1A" becomes 26. A value above 7FFF fails to convert to Int16.
+          // IDs are hex text, so "1A" becomes 26. 8000 to FFFF are held as negative shorts, and a
+          // value above FFFF fails to convert to Int16.
           bt.ID[xmlNodeListIndex] = Convert.ToInt16(cardIdNodeList[xmlNodeListIndex].InnerText, 16); 
         }
         string cardType = nodeList[index].SelectSingleNode("card-type").InnerText;
@@ -196,7 +197,7 @@ namespace VIE
       {
         foreach(short cardId in bt.ID)
         {
-          retList.AddRange(GetAvailableBoards(bt, bt.Type, cardId));                
+          retList.AddRange(GetAvailableBoards(bt, bt.Type, (ushort)cardId));                
         }
       }
       return retList;      
@@ -266,8 +267,8 @@ namespace VIE
 
     public bool Start()
     {
-      // The driver is opened at most once per successful call. After a failure _isInit stays
-      // false, so a later call tries again.
+      // The driver is opened once, and again after Stop. After a failure _isInit stays false, so
+      // a later call tries again.
       if (!_isInit)
       {
         int output = VTIO_DriverOpen();
@@ -289,6 +290,7 @@ namespace VIE
     public void Stop()
     {
       VTIO_DriverClose();
+      _isInit = false;
     }    
   }
 }

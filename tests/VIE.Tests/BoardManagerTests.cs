@@ -42,6 +42,8 @@ namespace VIE.Tests
             File.WriteAllText("vtio-cards.txt", "open -1\n");
             Assert.True(manager.Start());
             manager.Stop();
+            // Stopped: the next Start opens the driver again.
+            Assert.Throws<IOException>(() => manager.Start());
         }
 
         [Fact]
@@ -96,20 +98,22 @@ namespace VIE.Tests
             string home = Directory.GetCurrentDirectory();
             string dir = Directory.CreateDirectory(Path.Combine(home, "own-list")).FullName;
             File.WriteAllText(Path.Combine(dir, "boardslist.xml"),
-                "<board-list><board><name>Relay</name><ID>1A</ID><ID>7</ID><card-type>Type2</card-type>" +
+                "<board-list><board><name>Relay</name><ID>1A</ID><ID>7</ID><ID>8001</ID><card-type>Type2</card-type>" +
                 "<readable>true</readable><writable>true</writable><channel-address-offset>10</channel-address-offset>" +
                 "<channel-address-increment>2</channel-address-increment><num-channels>1</num-channels>" +
                 "<writable-bits><total>3</total><bit index=\"1\" name=\"Lamp\"/></writable-bits>" +
                 "<readable-bits><total>2</total><bit index=\"0\" name=\"Door\"/></readable-bits>" +
                 "<external-module-in>true</external-module-in><external-module-out>true</external-module-out>" +
                 "<inverted-input>true</inverted-input></board></board-list>");
-            File.WriteAllText(Path.Combine(dir, "vtio-cards.txt"), "card 2 0x1A 0xD000 3 0 4\n");
+            File.WriteAllText(Path.Combine(dir, "vtio-cards.txt"), "card 2 0x1A 0xD000 3 0 4\ncard 2 0x8001 0xD100 5 0 6\n");
             Directory.SetCurrentDirectory(dir);
             try
             {
-                BoardType bt = BoardManager.Instance.GetAvailableBoards().Single().BoardType;
+                var boards = BoardManager.Instance.GetAvailableBoards();
+                BoardType bt = boards[0].BoardType;
 
-                Assert.Equal(new short[] { 0x1A, 7 }, bt.ID);
+                Assert.Equal(new[] { (0xD000, 3, 0, 4), (0xD100, 5, 0, 6) }, Locations(boards));
+                Assert.Equal(new short[] { 0x1A, 7, unchecked((short)0x8001) }, bt.ID);
                 Assert.Equal((0x10, 2), (bt.ChannelAddressOffset, bt.ChannelOffsetIncrement));
                 Assert.Equal(new[] { "0", "Lamp", "2" }, bt.WritableBitsName);
                 Assert.Equal(new[] { "Door", "1" }, bt.ReadableBitsName);
