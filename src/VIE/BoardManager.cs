@@ -211,7 +211,7 @@ namespace VIE
       int lOutIoBaseAddr = 0;
       short wOutIrqNo = 0;
       short wOutBus = 0;
-      short wOutDevice = 0;       
+      short wOutSlot = 0;       
 
       List<Board> bList = new List<Board>();       
       
@@ -223,7 +223,7 @@ namespace VIE
           // The out variables are reused, so each call overwrites the previous card's values
           // before the Board is built.
           short val = VTIO_GetDeviceAddress(loop, ref lOutIoBaseAddr, ref wOutIrqNo, 
-            ref wOutBus, ref wOutDevice);
+            ref wOutBus, ref wOutSlot);
           
           // Only -1 aborts the scan. Other non-zero results still produce a Board from whatever
           // values are in the variables.
@@ -236,7 +236,7 @@ namespace VIE
                       BaseAddress = lOutIoBaseAddr,
                       IRQ = wOutIrqNo,
                       Bus = wOutBus,
-                      SlotNumber = wOutDevice};
+                      SlotNumber = wOutSlot};
             
           bList.Add(b);
         }
